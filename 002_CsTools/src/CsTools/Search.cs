@@ -6,9 +6,9 @@ using Lucene.Net.Index;
 using Lucene.Net.Search;
 using Lucene.Net.Store;
 using Lucene.Net.Analysis;
-using Lucene.Net.Analysis.CJK;
+using Lucene.Net.Analysis.Cjk;
 using Lucene.Net.Documents;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.QueryParsers.Classic;
 
 namespace FullTextSearcher
 {
@@ -31,13 +31,13 @@ namespace FullTextSearcher
             FullTextSearchResult result = new FullTextSearchResult();
             result.FileInfoList = new List<FileInfo>();
             // 日本語アナライザ
-            CJKAnalyzer analyzer = new CJKAnalyzer(Lucene.Net.Util.Version.LUCENE_30);
+            CJKAnalyzer analyzer = new CJKAnalyzer(LuceneVersion.LUCENE_30);
             // クエリオブジェクトを生成するビルダー
             BooleanQuery query = new BooleanQuery();
             // キーワード検索式
             if (!String.IsNullOrEmpty(keyword))
             {
-                QueryParser queryParser = new QueryParser(Lucene.Net.Util.Version.LUCENE_30, "Content", analyzer);
+                QueryParser queryParser = new QueryParser(LuceneVersion.LUCENE_30, "Content", analyzer);
                 queryParser.AllowLeadingWildcard = true;
                 Query q = queryParser.Parse(keyword);
                 query.Add(q, Occur.MUST);
@@ -45,7 +45,7 @@ namespace FullTextSearcher
             // ディレクトリ指定式
             if (!String.IsNullOrEmpty(targetDir))
             {
-                QueryParser queryParser = new QueryParser(Lucene.Net.Util.Version.LUCENE_30, "Directory", analyzer);
+                QueryParser queryParser = new QueryParser(LuceneVersion.LUCENE_30, "Directory", analyzer);
                 queryParser.AllowLeadingWildcard = true;
                 Query q = queryParser.Parse(QueryParser.Escape(targetDir));
                 query.Add(q, Occur.MUST);
@@ -53,7 +53,7 @@ namespace FullTextSearcher
             // ファイル名指定式
             if (!String.IsNullOrEmpty(targetFile))
             {
-                QueryParser queryParser = new QueryParser(Lucene.Net.Util.Version.LUCENE_30, "FileName", analyzer);
+                QueryParser queryParser = new QueryParser(LuceneVersion.LUCENE_30, "FileName", analyzer);
                 queryParser.AllowLeadingWildcard = true;
                 Query q = queryParser.Parse(QueryParser.Escape(targetFile));
                 query.Add(q, Occur.MUST);
@@ -61,9 +61,9 @@ namespace FullTextSearcher
             // 索引の読み込み
             using (FSDirectory directory = FSDirectory.Open(indexPath))
             {
-                IndexReader reader = IndexReader.Open(directory, true);
-                using (IndexSearcher searcher = new IndexSearcher(reader))
+                using (IndexReader reader = DirectoryReader.Open(directory))
                 {
+                    IndexSearcher searcher = new IndexSearcher(reader);
                     TopDocs tc = searcher.Search(query, maxCount);
                     result.TotalHits = tc.TotalHits;
                     foreach (ScoreDoc sd in tc.ScoreDocs)
@@ -76,7 +76,7 @@ namespace FullTextSearcher
                         fileInfo.Extension = doc.Get("Extension");
                         fileInfo.Content = doc.Get("Content");
                         fileInfo.FileSize = int.Parse(doc.Get("FileSize") ?? "0");
-                        fileInfo.LastWriteTime = DateTools.StringToDate(doc.Get("LastWriteTime") ?? "19000101000000");
+                        fileInfo.LastWriteTime = DateTools.StringToDate(doc.Get("LastWriteTime") ?? "19000101000000").ToLocalTime();
 
                         result.FileInfoList.Add(fileInfo);
                     }

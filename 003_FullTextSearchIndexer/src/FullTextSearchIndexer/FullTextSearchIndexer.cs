@@ -9,14 +9,14 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using FullTextSearchIndexer.Filter;
-using Lucene.Net.Analysis.CJK;
+using Lucene.Net.Analysis.Cjk;
 using Lucene.Net.Documents;
 using Lucene.Net.Index;
 using Lucene.Net.Store;
 using Lucene.Net.Search;
 using PdfiumViewer;
 using log4net;
-using Lucene.Net.QueryParsers;
+using Lucene.Net.Analysis.Miscellaneous;
 
 namespace FullTextSearchIndexer
 {
@@ -91,7 +91,7 @@ namespace FullTextSearchIndexer
             bool createFlag = true;
             using (Lucene.Net.Store.Directory dir = Lucene.Net.Store.FSDirectory.Open(IndexDirectory))
             {
-                if (IndexReader.IndexExists(dir))
+                if (DirectoryReader.IndexExists(dir))
                 {
                     // 新規作成モード
                     if (!IsMerge)
@@ -108,9 +108,8 @@ namespace FullTextSearchIndexer
                 using (IndexWriter writer =
                     new IndexWriter(
                         Lucene.Net.Store.FSDirectory.Open(IndexDirectory)
-                        , new CJKAnalyzer(Lucene.Net.Util.Version.LUCENE_30)
-                        , createFlag
-                        , IndexWriter.MaxFieldLength.LIMITED))
+                        , new IndexWriterConfig(Lucene.Net.Util.LuceneVersion.LUCENE_30, new LimitTokenCountAnalyzer(new CJKAnalyzer(Lucene.Net.Util.LuceneVersion.LUCENE_30), 10000))
+                        { OpenMode = createFlag ? OpenMode.CREATE : OpenMode.APPEND }))
                 {
                     try
                     {
@@ -123,7 +122,7 @@ namespace FullTextSearchIndexer
                     finally
                     {
                         Logger.Info(string.Format("インデックス最適化 START"));
-                        writer.Optimize();
+                        writer.ForceMerge(1);
                         Logger.Info(string.Format("インデックス最適化 END"));
                     }
                 }
@@ -378,18 +377,17 @@ namespace FullTextSearchIndexer
 
 
                 Document document = new Document();
+                var fileInfo = new FileInfo(filePath);
 
                 filePath = ReplaceFilePath(filePath);
 
-                document.Add(new Field("FilePath", filePath, Field.Store.NO, Field.Index.ANALYZED));
-                document.Add(new Field("Directory", Path.GetDirectoryName(filePath), Field.Store.NO, Field.Index.ANALYZED));
-                document.Add(new Field("FileName", Path.GetFileName(filePath), Field.Store.NO, Field.Index.ANALYZED));
-                document.Add(new Field("Extension", Path.GetExtension(filePath) ?? "", Field.Store.NO, Field.Index.ANALYZED));
-                document.Add(new Field("Content", content, Field.Store.NO, Field.Index.ANALYZED));
-                var fileInfo = new FileInfo(filePath);
-
-                document.Add(new Field("FileSize", fileInfo.Length.ToString(), Field.Store.NO, Field.Index.ANALYZED));
-                document.Add(new Field("LastWriteTime", DateTools.DateToString(fileInfo.LastWriteTime, DateTools.Resolution.SECOND), Field.Store.NO, Field.Index.ANALYZED));
+                document.Add(new Field("FilePath", filePath, Field.Store.YES, Field.Index.NOT_ANALYZED));
+                document.Add(new Field("Directory", Path.GetDirectoryName(filePath), Field.Store.YES, Field.Index.ANALYZED));
+                document.Add(new Field("FileName", Path.GetFileName(filePath), Field.Store.YES, Field.Index.ANALYZED));
+                document.Add(new Field("Extension", Path.GetExtension(filePath) ?? "", Field.Store.YES, Field.Index.ANALYZED));
+                document.Add(new Field("Content", content, Field.Store.YES, Field.Index.ANALYZED));
+                document.Add(new Field("FileSize", fileInfo.Length.ToString(), Field.Store.YES, Field.Index.ANALYZED));
+                document.Add(new Field("LastWriteTime", DateTools.DateToString(fileInfo.LastWriteTime, DateResolution.SECOND), Field.Store.YES, Field.Index.ANALYZED));
 
                 return document;
             }

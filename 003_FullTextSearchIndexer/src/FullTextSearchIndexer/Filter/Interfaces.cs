@@ -68,7 +68,7 @@ namespace FullTextSearchIndexer.Filter
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         IFilterReturnCode GetText(ref UInt32 pcwcBuffer,
-            [MarshalAs(UnmanagedType.LPArray), Out] char[] awcBuffer);
+            [MarshalAs(UnmanagedType.LPArray), Out] ushort[] awcBuffer);
 
         [MethodImpl(MethodImplOptions.PreserveSig)]
         int GetValue(ref IntPtr PropVal);
@@ -88,5 +88,33 @@ namespace FullTextSearchIndexer.Filter
     {
         public Guid guidPropSet;
         public PROPSPEC psProperty;
+    }
+
+    public struct PROPSPEC
+    {
+        public uint ulKind;
+        /// <summary>PROPID と LPOLESTR の共用体（ポインタ幅）</summary>
+        public IntPtr propidOrLpwstr;
+    }
+
+    public struct STAT_CHUNK
+    {
+        public int idChunk;
+        public CHUNK_BREAKTYPE breakType;
+        public CHUNKSTATE flags;
+        public int locale;
+        public FULLPROPSPEC attribute;
+        public int idChunkSource;
+        public int cwcStartSource;
+        public int cwcLenSource;
+    }
+
+    public enum IFilterReturnCode : uint
+    {
+        S_OK = 0,
+        FILTER_E_END_OF_CHUNKS = 0x80041700,
+        FILTER_E_NO_MORE_TEXT = 0x80041701,
+        FILTER_E_NO_TEXT = 0x80041705,
+        FILTER_S_LAST_TEXT = 0x00041709
     }
 }
