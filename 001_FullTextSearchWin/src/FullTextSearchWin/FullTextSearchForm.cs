@@ -438,7 +438,7 @@ namespace FullTextSearchApplication
             if (senderGrid.Columns[e.ColumnIndex].Name == "OpenFile"
                 && e.RowIndex >= 0 && e.RowIndex < senderGrid.RowCount)
             {
-                link = (string)(senderGrid)[5, e.RowIndex].Value + @"\" + (string)(senderGrid)[4, e.RowIndex].Value;
+                link = Path.Combine((string)(senderGrid)[5, e.RowIndex].Value, (string)(senderGrid)[4, e.RowIndex].Value);
             }
             else if (senderGrid.Columns[e.ColumnIndex].Name == "OpenFolder"
                 && e.RowIndex >= 0 && e.RowIndex < senderGrid.RowCount)
@@ -448,7 +448,23 @@ namespace FullTextSearchApplication
 
             if (!string.IsNullOrWhiteSpace(link))
             {
-                Task.Run(() => Process.Start(HttpUtility.UrlDecode(link)));
+                Task.Run(() => OpenWithShell(HttpUtility.UrlDecode(link)));
+            }
+        }
+
+        ///<summary>
+        ///ファイル・フォルダ・URLを既定のアプリで開く。
+        ///Mono の Process.Start(パス) は xdg-open に渡せないため、Windows 以外では xdg-open を直接起動する。
+        ///</summary>
+        private static void OpenWithShell(string target)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", "\"" + target + "\"");
+            }
+            else
+            {
+                Process.Start(target);
             }
         }
 
@@ -461,7 +477,7 @@ namespace FullTextSearchApplication
 
         private void linkLuceneSite_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Task.Run(() => Process.Start(HttpUtility.UrlDecode(QueryLink)));
+            Task.Run(() => OpenWithShell(HttpUtility.UrlDecode(QueryLink)));
         }
         #endregion
 
