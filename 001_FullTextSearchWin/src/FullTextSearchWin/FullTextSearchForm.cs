@@ -362,7 +362,7 @@ namespace FullTextSearchApplication
         private void Clear_Click(object sender, EventArgs e)
         {
             this.Keyword.Text = "";
-            this.IndexPath.Text = IndexDir;             //初期値に変更
+            this.IndexPath.Text = IndexDir.Split(',')[0];             //初期値に変更
             this.TargetDir.Text = "";
             this.TargetFileName.Text = "";
             this.lblResultCount.Text = "";
