@@ -32,6 +32,8 @@ namespace FullTextSearch.Tests
             Write("english/fox.txt", "The quick brown fox");
             Write("english/other.xyz", "zebra in an unlisted extension");
             Write("english/~$fox.txt", "zebra in a temporary file");
+            // IFilter のバッファ（4096 文字）を越えるテキスト
+            Write("english/long.txt", string.Join(" ", Enumerable.Repeat("filler", 1000)) + " tailword");
             var builder = new PdfDocumentBuilder();
             var font = builder.AddStandard14Font(Standard14Font.Helvetica);
             var page = builder.AddPage(PageSize.A4);
@@ -91,6 +93,7 @@ namespace FullTextSearch.Tests
             Assert.Empty(Names("検索全文"));
             Assert.Equal(new[] { "doc.pdf" }, Names("lineend"));
             Assert.Equal(new[] { "doc.pdf" }, Names("nextline"));
+            Assert.Equal(new[] { "long.txt" }, Names("tailword"));
             // 対象外の拡張子と "~$" で始まる一時ファイルは索引に入らない
             Assert.Empty(Names("zebra"));
         }
@@ -103,7 +106,7 @@ namespace FullTextSearch.Tests
             Assert.Equal(new[] { "fox.txt" }, Names("qu*"));
             Assert.Equal(new[] { "fox.txt", "全文.txt" }, Names("fox OR 全文検索"));
             Assert.Empty(Names("fox AND 全文検索"));
-            Assert.Equal(new[] { "doc.pdf", "fox.txt" }, Names(null, "english"));
+            Assert.Equal(new[] { "doc.pdf", "fox.txt", "long.txt" }, Names(null, "english"));
             Assert.Equal(new[] { "fox.txt" }, Names(null, null, "fox.txt"));
             Assert.Equal(new[] { "fox.txt" }, Names("fox", "english", "fox.txt"));
             Assert.Empty(Names("fox", "日本語"));

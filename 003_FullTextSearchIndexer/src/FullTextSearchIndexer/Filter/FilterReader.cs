@@ -64,6 +64,7 @@ namespace FullTextSearchIndexer.Filter
                 if (!inTextChunk)
                 {
                     STAT_CHUNK chunk;
+                    // FILTER_E_END_OF_CHUNKS（またはエラー）で終わり
                     if (filter.GetChunk(out chunk) != IFilterReturnCode.S_OK)
                     {
                         return false;
@@ -76,6 +77,7 @@ namespace FullTextSearchIndexer.Filter
                 IFilterReturnCode rc = filter.GetText(ref size, buffer);
                 length = (rc == IFilterReturnCode.S_OK || rc == IFilterReturnCode.FILTER_S_LAST_TEXT) ? (int)size : 0;
                 position = 0;
+                // FILTER_S_LAST_TEXT・FILTER_E_NO_MORE_TEXT なら、このチャンクのテキストは終わり
                 inTextChunk = rc == IFilterReturnCode.S_OK;
             }
             return true;
