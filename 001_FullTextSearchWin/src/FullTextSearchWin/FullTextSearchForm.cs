@@ -330,10 +330,10 @@ namespace FullTextSearchApplication
                             SourceContent = Strings.StrConv(SourceContent, VbStrConv.Wide, 1041);
                             srchContent = Strings.StrConv(srchContent, VbStrConv.Wide, 1041);
                             srchKeyword = Strings.StrConv(keys, VbStrConv.Wide, 1041);
-                            var ignoreWideWords = @"["+ Strings.StrConv(IgnoreRegrexWords, VbStrConv.Wide, 1041) + @"]";
-                            SourceContent = SourceContent.Replace(ignoreWideWords, "");
-                            srchContent = srchContent.Replace(ignoreWideWords, "");
-                            srchKeyword = srchKeyword.Replace(ignoreWideWords, " ");
+                            var ignoreWideWords = @"["+ Strings.StrConv(Regex.Unescape(IgnoreRegrexWords), VbStrConv.Wide, 1041) + @"]";
+                            SourceContent = Regex.Replace(SourceContent, ignoreWideWords, "");
+                            srchContent = Regex.Replace(srchContent, ignoreWideWords, "");
+                            srchKeyword = Regex.Replace(srchKeyword, ignoreWideWords, " ");
                             indexof = srchContent.IndexOf(srchKeyword);
                         }
 
@@ -458,13 +458,20 @@ namespace FullTextSearchApplication
         ///</summary>
         private static void OpenWithShell(string target)
         {
-            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            try
             {
-                Process.Start("xdg-open", "\"" + target + "\"");
+                if (Environment.OSVersion.Platform == PlatformID.Unix)
+                {
+                    Process.Start("xdg-open", "\"" + target + "\"");
+                }
+                else
+                {
+                    Process.Start(target);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                Process.Start(target);
+                MessageBox.Show(ex.Message + Environment.NewLine + target, "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -33,7 +33,7 @@ namespace FullTextSearchIndexer
         public static string MergeMode = ConfigurationManager.AppSettings["FullTextSearch.MergeMode"];
 
         public long ProcessCount { get; set; }
-        public bool isEntryQueueAllFiles = false;
+        public volatile bool isEntryQueueAllFiles = false;
         public Queue<string> fileQueue = new Queue<string>(100000);
         public int allFilesCount = 0;
         public int queueCount = 0;
@@ -67,10 +67,10 @@ namespace FullTextSearchIndexer
             {
                 if (!string.IsNullOrWhiteSpace(tmpKeyword))
                 {
-                    string word = tmpKeyword;
-                    if (!tmpKeyword.StartsWith("."))
+                    string word = tmpKeyword.Trim().ToLower();
+                    if (!word.StartsWith("."))
                     {
-                        word = "." + tmpKeyword;
+                        word = "." + word;
                     }
                     IndexingExtentionSet.Add(word);
                 }
@@ -107,7 +107,7 @@ namespace FullTextSearchIndexer
 
                 using (IndexWriter writer =
                     new IndexWriter(
-                        Lucene.Net.Store.FSDirectory.Open(IndexDirectory)
+                        dir
                         , new IndexWriterConfig(Lucene.Net.Util.LuceneVersion.LUCENE_30, new LimitTokenCountAnalyzer(new CJKAnalyzer(Lucene.Net.Util.LuceneVersion.LUCENE_30), 10000))
                         { OpenMode = createFlag ? OpenMode.CREATE : OpenMode.APPEND }))
                 {
@@ -135,7 +135,10 @@ namespace FullTextSearchIndexer
             int timeoutMiliSecond = 5000;
             if (!string.IsNullOrWhiteSpace(ExtractWaitSecond))
             {
-                int.TryParse(ExtractWaitSecond.Trim(), out timeoutMiliSecond);
+                if (!int.TryParse(ExtractWaitSecond.Trim(), out timeoutMiliSecond))
+                {
+                    timeoutMiliSecond = 5;
+                }
                 timeoutMiliSecond = timeoutMiliSecond * 1000;
             }
 
@@ -151,7 +154,8 @@ namespace FullTextSearchIndexer
             int allFileCount = 0;
             int fileCount = 0;
 
-            while ((queueCount = fileQueue.Count) > 0 || !isEntryQueueAllFiles)
+            // 登録完了フラグを先に読み、その後の件数で残りを確かめる（| で毎回件数も読む）
+            while (!isEntryQueueAllFiles | (queueCount = fileQueue.Count) > 0)
             {
                 try
                 {
@@ -210,7 +214,7 @@ namespace FullTextSearchIndexer
 
         void OutputProgress()
         {
-            while ((queueCount = fileQueue.Count) > 0 || !isEntryQueueAllFiles)
+            while (!isEntryQueueAllFiles | (queueCount = fileQueue.Count) > 0)
             {
                 if (allFilesCount != 0)
                 {
@@ -391,8 +395,9 @@ namespace FullTextSearchIndexer
 
                 return document;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error(string.Format("対象ファイル：{0} エラー内容：{1}", filePath, ex.ToString().Replace("\r", "").Replace("\n", "")));
                 return null;
             }
         }
@@ -425,7 +430,7 @@ namespace FullTextSearchIndexer
             catch (Exception ex)
             {
                 Logger.Error(string.Format("対象ファイル：{0} エラー内容：{1}", filePath, ex.ToString().Replace("\r", "").Replace("\n", "")));
-                return "";
+                return null;
             }
         }
 

@@ -40,6 +40,7 @@ namespace FullTextSearchIndexer.Filter
                 | IFILTER_INIT.APPLY_INDEX_ATTRIBUTES | IFILTER_INIT.INDEXING_ONLY, 0, IntPtr.Zero, out flags);
             if (rc != IFilterReturnCode.S_OK)
             {
+                Dispose();
                 throw new COMException("IFilterを初期化出来ませんでした。" + fileName, (int)rc);
             }
         }
