@@ -81,7 +81,7 @@ namespace FullTextSearchIndexer
 
         public void CreateIndex(string indexDir, params string[] targetDirs)
         {
-            Logger.Info(string.Format("インデックス作成 START"));
+            Logger.Info("インデックス作成 START");
             if (string.IsNullOrEmpty(indexDir))
             {
                 indexDir = IndexDir;
@@ -89,7 +89,7 @@ namespace FullTextSearchIndexer
             IndexDirectory = indexDir;
 
             bool createFlag = true;
-            using (Lucene.Net.Store.Directory dir = Lucene.Net.Store.FSDirectory.Open(IndexDirectory))
+            using (Lucene.Net.Store.Directory dir = FSDirectory.Open(IndexDirectory))
             {
                 if (DirectoryReader.IndexExists(dir))
                 {
@@ -121,13 +121,13 @@ namespace FullTextSearchIndexer
                     }
                     finally
                     {
-                        Logger.Info(string.Format("インデックス最適化 START"));
+                        Logger.Info("インデックス最適化 START");
                         writer.ForceMerge(1);
-                        Logger.Info(string.Format("インデックス最適化 END"));
+                        Logger.Info("インデックス最適化 END");
                     }
                 }
             }
-            Logger.Info(string.Format("インデックス作成 END"));
+            Logger.Info("インデックス作成 END");
         }
 
         void AddDocuments(IndexWriter writer, params string[] targetDirs)
@@ -181,7 +181,7 @@ namespace FullTextSearchIndexer
 
                     if (!Task.WaitAll(new[] { doc }, timeoutMiliSecond))
                     {
-                        Logger.Error(string.Format(string.Format("対象ファイル：{0} エラー内容：既定時間を経過しても処理が完了しないため、スキップしました。", filePath)));
+                        Logger.Error(string.Format("対象ファイル：{0} エラー内容：既定時間を経過しても処理が完了しないため、スキップしました。", filePath));
                         continue;
                     }
 
@@ -218,8 +218,6 @@ namespace FullTextSearchIndexer
             {
                 if (allFilesCount != 0)
                 {
-                    var tmp = sw.ElapsedMilliseconds;
-
                     WriteProgress(ProcessCount, allFilesCount);
                 }
                 Thread.Sleep(3000);
@@ -228,7 +226,7 @@ namespace FullTextSearchIndexer
 
         decimal GetPercent(long nowCount, long allCount)
         {
-            return ProcessCount / (decimal)(allFilesCount * 1.0m) * 100;
+            return ProcessCount / (decimal)allFilesCount * 100;
         }
 
         string NumberFormat(long num)
@@ -240,12 +238,12 @@ namespace FullTextSearchIndexer
         {
             try
             {
-                if (allFilesCount == 0 || (nowCount / (decimal)(allFilesCount * 1.0m)) == 0)
+                if (allFilesCount == 0 || (nowCount / (decimal)allFilesCount) == 0)
                 {
                     return;
                 }
                 var finTime =
-                    (sw.ElapsedMilliseconds / 1000) / (nowCount / (decimal)(allFilesCount * 1.0m))
+                    (sw.ElapsedMilliseconds / 1000) / (nowCount / (decimal)allFilesCount)
                     - (sw.ElapsedMilliseconds / 1000);
 
                 long min = (long)finTime / 60;

@@ -90,7 +90,6 @@ namespace FullTextSearchIndexer
         static IEnumerable<string> GetIndexTargetDirectory(string startWithKeyName)
         {
             // App.config の設定を読み込んで、'FullTextSearch.TargetDirectory'で始まるキー名の値を全て取得する。
-            List<string> result = new List<string>();
             foreach (var key in ConfigurationManager.AppSettings.Keys)
             {
                 if (((string)key).StartsWith(startWithKeyName))
