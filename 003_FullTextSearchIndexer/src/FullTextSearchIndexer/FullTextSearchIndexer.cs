@@ -63,11 +63,11 @@ namespace FullTextSearchIndexer
             {
                 Extensions = IndexExtension.Split(',');
             }
-            foreach(string tmpKeyword in Extensions)
+            foreach(string extension in Extensions)
             {
-                if (!string.IsNullOrWhiteSpace(tmpKeyword))
+                if (!string.IsNullOrWhiteSpace(extension))
                 {
-                    string word = tmpKeyword.Trim().ToLower();
+                    string word = extension.Trim().ToLower();
                     if (!word.StartsWith("."))
                     {
                         word = "." + word;
